@@ -1,0 +1,7 @@
+public enum ConnectionTypes
+{
+    GeideaCOM,
+    GeideaTCP,
+    Interpay,
+    Neoleap
+}
