@@ -23,7 +23,7 @@ namespace Solvavex.PGW
                     string json = "{\"checkMiuraConnectivity\" :\"1\"} ";
                     streamWriter.Write(json);
                 }
-
+                httpWebRequest.GetResponse().Close();
             }
             catch (WebException ex)
             {

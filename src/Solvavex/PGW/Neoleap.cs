@@ -163,14 +163,14 @@ namespace Solvavex.PGW
                 string jsonStr = respObj.JsonResult;
                 dynamic jsonObj = JsonConvert.DeserializeObject<dynamic>(jsonStr);
                 PaymentLine line = new PaymentLine(new PGWProperties(
-                    jsonObj.PrimaryAccountNumber,
-                    jsonObj.TransactionSTAN,
-                    jsonObj.CardAcceptorTerminalId,
-                    jsonObj.CardSchemeID,
-                    jsonObj.MerchantNameEnglish,
-                    jsonObj.ECRReferenceNumber,
-                    jsonObj.TransactionAuthCode,
-                    jsonObj.StatusCode
+                    (string)jsonObj.PrimaryAccountNumber,
+                    (string)jsonObj.TransactionSTAN,
+                    (string)jsonObj.CardAcceptorTerminalId,
+                    (string)jsonObj.CardSchemeID,
+                    (string)jsonObj.MerchantNameEnglish,
+                    (string)jsonObj.ECRReferenceNumber,
+                    (string)jsonObj.TransactionAuthCode,
+                    (string)jsonObj.StatusCode
                     ));
                 // CardAcceptorIdCode is stored as the masked card number and
                 // ResponseCodeDescription as de55Response; the explicit casts turn the dynamic
