@@ -15,12 +15,13 @@ last_sale = None
 
 
 def certificate(host):
-    """A self-signed certificate for host, made with openssl on first use."""
+    """A self-signed certificate for host, made with openssl on first use. Its subject is new each
+    time, so that Mono's certificate store (kept by subject) never mixes it up with an older one."""
     crt, key = os.path.join(CERTS, host + ".crt"), os.path.join(CERTS, host + ".key")
     if not os.path.exists(crt):
         os.makedirs(CERTS, exist_ok=True)
         subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
-                        "-keyout", key, "-out", crt, "-subj", "/CN=" + host,
+                        "-keyout", key, "-out", crt, "-subj", "/O=PGW stand-in %s/CN=%s" % (os.urandom(4).hex(), host),
                         "-addext", "subjectAltName=DNS:" + host], check=True, capture_output=True)
     return crt, key
 
