@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using System.Threading.Tasks;
 using Solvavex.PGW;
 using Xunit;
@@ -45,6 +47,33 @@ namespace PGW.Tests
                 Assert.Null(declined.authCode);
                 Assert.True(declined.failed);
             }
+        }
+
+        [Theory]
+        [InlineData("neoleap")]
+        [InlineData("softpos")]
+        public async Task AmountIsSentWithAPointUnderACommaCulture(string standin)
+        {
+            PgwTerminal terminal = standin == "neoleap" ? (PgwTerminal)new Neoleap() : new Interpay();
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                using (new Standin(8080, standin))
+                    Assert.NotNull((await terminal.pay(12.50m, "C1")).pgwProperties.authCode);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public async Task NeoleapReplyLongerThanOneReceiveBufferIsReadWhole()
+        {
+            string txnRefNumber = new string('R', 5000);
+            using (new Standin(8080, "neoleap"))
+                Assert.Equal(txnRefNumber, (await new Neoleap().pay(5, txnRefNumber)).pgwProperties.ecrRefNum);
         }
 
         [Theory]

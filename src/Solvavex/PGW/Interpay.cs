@@ -2,6 +2,7 @@ namespace Solvavex.PGW
 {
     using Newtonsoft.Json;
     using System;
+    using System.Globalization;
     using System.IO;
     using System.Windows.Forms;
     using System.Net;
@@ -41,7 +42,7 @@ namespace Solvavex.PGW
 
         public async override System.Threading.Tasks.Task<PaymentLine> pay(decimal amount, String txnRefNumber)
         {
-            return interpayTransaction(amount.ToString("0.00"), txnRefNumber, false);
+            return interpayTransaction(amount.ToString("0.00", CultureInfo.InvariantCulture), txnRefNumber, false);
         }
 
         internal static PaymentLine interpayTransaction(String amount, String txnRefNumber, Boolean fetchLastTxnInfo)

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Text;
@@ -29,9 +31,9 @@ namespace Solvavex.PGW
 
         public override async Task<PaymentLine> pay(decimal amount, string txnRefNumber)
         {
-            // The request is built by string concatenation, so amount formatting follows the
-            // current culture and txnRefNumber is inserted without JSON escaping.
-            String request = "{\"Command\": \"SALE\",\"Amount\": \"" + amount.ToString() + "\",\"AdditionalData\":\"" + txnRefNumber + "\"}";
+            // The request is built by string concatenation, so txnRefNumber is inserted without
+            // JSON escaping; the amount is written with a decimal point whatever the culture.
+            String request = "{\"Command\": \"SALE\",\"Amount\": \"" + amount.ToString(CultureInfo.InvariantCulture) + "\",\"AdditionalData\":\"" + txnRefNumber + "\"}";
             var resp = await paymentRequest(request);
             return toPaymentLine(resp);
         }
@@ -64,12 +66,19 @@ namespace Solvavex.PGW
 
                     LoggingUtil.info("Request sent to neoleap : " + request);
 
-                    // Only a single receive is done into 4096 bytes, so a reply longer than that,
-                    // or split over several frames, arrives truncated.
+                    // Receives into 4096 bytes at a time until the end of the message, so a longer
+                    // reply, or one split over several frames, arrives whole.
                     var buffer = new ArraySegment<byte>(new byte[4096]);
-                    WebSocketReceiveResult result = await webSocket.ReceiveAsync(buffer, CancellationToken.None);
-                    // Decodes exactly result.Count bytes; the rest of the buffer is ignored.
-                    responseMessage = Encoding.UTF8.GetString(buffer.Array, 0, result.Count);
+                    using (var message = new MemoryStream())
+                    {
+                        WebSocketReceiveResult result;
+                        do
+                        {
+                            result = await webSocket.ReceiveAsync(buffer, CancellationToken.None);
+                            message.Write(buffer.Array, 0, result.Count);
+                        } while (!result.EndOfMessage);
+                        responseMessage = Encoding.UTF8.GetString(message.ToArray());
+                    }
 
                     LoggingUtil.info("Response from neoleap : " + responseMessage);
 
@@ -104,8 +113,8 @@ namespace Solvavex.PGW
         }
 
         /// <summary>
-        /// Maps the terminal's API_Status codes to operator guidance; any code not listed,
-        /// including unknown failures, reads as "Execution Successful".
+        /// Maps the terminal's API_Status codes to operator guidance; "0" reads as "Execution
+        /// Successful" and any code not listed as a failure with that code.
         /// </summary>
         public string statusDescription(string apiStatus)
         {
@@ -125,8 +134,11 @@ namespace Solvavex.PGW
 
                 case "7":
                     return "This error is return if there no acknowledgement on the payment requestSystem shall send “GET LAST TRANSACTION” request to check if payment placed or not and to check the transaction status if exist.";
+
+                case "0":
+                    return "Execution Successful";
             }
-            return "Execution Successful";
+            return "Execution failed with status " + apiStatus;
         }
 
         public PaymentLine toPaymentLine(string lineJson)

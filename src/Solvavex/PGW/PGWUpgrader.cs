@@ -63,6 +63,7 @@ namespace Solvavex.PGW
             {
                 LoggingUtil.error(e);
                 Console.Write(e.StackTrace);
+                throw;
             }
             return false;
         }
@@ -82,6 +83,7 @@ namespace Solvavex.PGW
                         LoggingUtil.error("Error downloading pgw installer from url "+ url);
                         LoggingUtil.error(ex);
                         Console.Write(ex.StackTrace);
+                        throw;
                     }
                 }
             }

@@ -12,6 +12,7 @@ namespace Solvavex.PGW
         static public PgwTerminal pgwTerminal;
         internal static async Task<PaymentLine> connect(decimal amount, string txnRefNumber, Boolean fetchLastTxnInfo)
         {
+            String status = "";
             try
             {
                 if (pgwTerminal == null)
@@ -28,7 +29,7 @@ namespace Solvavex.PGW
                 string resultMsg = infoMsg + " Completed successfully ";
                 if (!fetchLastTxnInfo && pgwTerminal.invalidPaymentLine(line))
                     resultMsg = "Payment Transaction Failed! - " + line.pgwProperties.message;
-                MainForm.ChangeStatus(resultMsg);
+                status = resultMsg;
                 return line.clearPropsIfNeeded(fetchLastTxnInfo, txnRefNumber);
             }
             catch (Exception ex)
@@ -37,7 +38,7 @@ namespace Solvavex.PGW
             }
             finally
             {
-                MainForm.ChangeStatus("");
+                MainForm.ChangeStatus(status);
 
             }
             return new PaymentLine();

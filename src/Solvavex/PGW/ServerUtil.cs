@@ -12,6 +12,7 @@ namespace Solvavex.PGW
         {
             BackgroundWorker apiServerStarter = new BackgroundWorker();
             apiServerStarter.DoWork += new DoWorkEventHandler(createAndStartServer);
+            apiServerStarter.RunWorkerCompleted += (sender, e) => LoggingUtil.error(e.Error);
             apiServerStarter.RunWorkerAsync();
         }
 
