@@ -155,8 +155,7 @@ namespace Solvavex.PGW
                 dynamic respObj = JsonConvert.DeserializeObject<dynamic>(lineJson);
                 if (respObj == null)
                 {
-                    var emptyLine = new PaymentLine();
-                    return emptyLine;
+                    return new PaymentLine();
                 }
                 // Any status other than "0" is treated as a failure and produces an empty
                 // PaymentLine rather than null.
@@ -164,8 +163,7 @@ namespace Solvavex.PGW
                 if (apiResp != "0")
                 {
                     LoggingUtil.error("Neoleap api status : " + statusDescription(apiResp));
-                    var emptyLine = new PaymentLine();
-                    return emptyLine;
+                    return new PaymentLine();
                 }
 
                 LoggingUtil.info("Neoleap api status : Execution Successful");
@@ -199,8 +197,7 @@ namespace Solvavex.PGW
             }
             // Parsing or binding errors yield an empty PaymentLine, which invalidPaymentLine
             // rejects when its authCode is null.
-            var unSuccessfullLine = new PaymentLine();
-            return unSuccessfullLine;
+            return new PaymentLine();
         }
 
         /// <summary>
