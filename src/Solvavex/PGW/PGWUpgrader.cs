@@ -47,10 +47,10 @@ namespace Solvavex.PGW
             try
             {
                 String url = "https://downloads.example/bin/pgw-version.txt";
-                WebRequest WR = WebRequest.Create(url);
-                WR.Method = "GET";
+                WebRequest request = WebRequest.Create(url);
+                request.Method = "GET";
                 String latestVersionString = null;
-                using (WebResponse response = WR.GetResponse())
+                using (WebResponse response = request.GetResponse())
                 using (StreamReader reader = new StreamReader(response.GetResponseStream()))
                 {
                     latestVersionString = reader.ReadLine();

@@ -8,7 +8,7 @@ namespace Solvavex.PGW
 {
     static class Program
     {
-        private static System.Threading.Mutex _m;
+        private static System.Threading.Mutex _mutex;
         public static MainForm mainForm;
         public static int versionNumber = 8;
         static Boolean IsSingleInstance()
@@ -19,7 +19,7 @@ namespace Solvavex.PGW
             }
             catch
             {
-                _m = new Mutex(true, "PERL");
+                _mutex = new Mutex(true, "PERL");
                 return true;
             }
             return false;
