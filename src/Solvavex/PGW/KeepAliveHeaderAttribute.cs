@@ -4,7 +4,7 @@ using System.Web.Http.Filters;
 namespace Solvavex.PGW
 {
     /// <summary>
-    /// /// Keep alive for webserver
+    /// Keep alive for webserver
     /// </summary>
     public class KeepAliveHeaderAttribute : ActionFilterAttribute
     {
